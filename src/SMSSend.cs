@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
@@ -74,11 +75,11 @@ namespace fenvobex
                         string[] list = mailList.Text.Trim().Split('\n');//获取行数
                         long sumsms = content.Text.Trim().Length % 65 == 0 ? content.Text.Trim().Length / 65 : content.Text.Trim().Length / 65 + 1;//每条按65字拆分的条数
 
-                        string UserSMS = this.BRILEBEX.PostRequestData("http://ws.sms-gateway.example/EmailSend_Service.aspx", "Cate=3&User=" + PostName.Trim() + "&Pass=" + PostPass.Trim());//获取用户剩余数量
+                        string UserSMS = this.BRILEBEX.PostRequestData("http://ws.sms-gateway.example/EmailSend_Service.aspx", "Cate=3&User=" + WebUtility.UrlEncode(PostName.Trim()) + "&Pass=" + WebUtility.UrlEncode(PostPass.Trim()));//获取用户剩余数量
                         //判断余额是否充足
                         if (sums(UserSMS) >= list.Length * sumsms)
                         {
-                            string bool_ = this.BRILEBEX.PostRequestData("http://ws.sms-gateway.example/EmailSend_Service.aspx", "Cate=4&Content=" + content.Text.Trim() + "&Mobile=" + mailList.Text.Trim().Replace("\n", ",") + "&User=" + PostName.Trim() + "&Pass=" + PostPass.Trim());//发送短信
+                            string bool_ = this.BRILEBEX.PostRequestData("http://ws.sms-gateway.example/EmailSend_Service.aspx", "Cate=4&Content=" + WebUtility.UrlEncode(content.Text.Trim()) + "&Mobile=" + WebUtility.UrlEncode(Get_List(mailList.Text.Trim())) + "&User=" + WebUtility.UrlEncode(PostName.Trim()) + "&Pass=" + WebUtility.UrlEncode(PostPass.Trim()));//发送短信
                             if (bool_ == "1")
                             {
                                 JiSuan();
@@ -106,8 +107,9 @@ namespace fenvobex
                     System.Windows.Forms.MessageBox.Show(Err, "系统提醒", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
-            catch
+            catch (Exception err)
             {
+                System.Windows.Forms.MessageBox.Show("发送失败，原因如下：\n" + err.ToString(), "系统提醒", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

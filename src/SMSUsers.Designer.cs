@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -55,7 +56,7 @@ namespace fenvobex
                 DelADDate.Text = "";
                 if (!(SMS_User.Text.Trim().Length <= 0 || SMS_Pass.Text.Trim().Length <= 0))
                 {
-                    string UserSMS = this.BRILEBEX.PostRequestData("http://ws.sms-gateway.example/EmailSend_Service.aspx", "Cate=3&User=" + SMS_User.Text.Trim() + "&Pass=" + SMS_Pass.Text.Trim());//获取用户剩余数量
+                    string UserSMS = this.BRILEBEX.PostRequestData("http://ws.sms-gateway.example/EmailSend_Service.aspx", "Cate=3&User=" + WebUtility.UrlEncode(SMS_User.Text.Trim()) + "&Pass=" + WebUtility.UrlEncode(SMS_Pass.Text.Trim()));//获取用户剩余数量
                     DelADDate.Text = "剩余数量：【" + UserSMS + "】";
                 }
                 else

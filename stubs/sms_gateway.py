@@ -5,16 +5,16 @@ server that can't be had here. It is no part of the program: it lets its two scr
     python3 stubs/sms_gateway.py PORT USER:PASS:BALANCE [USER:PASS:BALANCE ...]
 
 Serves on 127.0.0.1:PORT the POSTs for .../EmailSend_Service.aspx, also in the proxy form that
-Mono sends under http_proxy. Balances live in memory.
+Mono sends under http_proxy, with a form-urlencoded body. Balances live in memory.
   Cate=3  the account's balance; -1 for an unknown user or a wrong password.
-  Cate=4  sends Content to each number of Mobile (comma-separated) at a cost of
+  Cate=4  sends Content to each number of Mobile (comma-separated, taken as given) at a cost of
           numbers x ceil(characters / 65): prints MOBILE<TAB>CONTENT a message and answers 1,
           or answers 0 and takes nothing off.
 """
 import sys
 import threading
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
-from urllib.parse import urlsplit
+from urllib.parse import parse_qsl, urlsplit
 
 accounts = {}
 for account in sys.argv[2:]:
@@ -31,7 +31,7 @@ def answer(form):
         return str(account[1])
     if form.get("Cate") == "4":
         content = form.get("Content", "")
-        mobiles = [m.strip() for m in form.get("Mobile", "").split(",") if m.strip()]
+        mobiles = [m for m in form.get("Mobile", "").split(",") if m]
         cost = len(mobiles) * -(-len(content) // 65)
         if cost <= account[1]:
             account[1] -= cost
@@ -49,8 +49,7 @@ class Gateway(BaseHTTPRequestHandler):
         if not urlsplit(self.path).path.endswith("/EmailSend_Service.aspx"):
             self.send_error(404)
             return
-        # The program sends its values as typed, not URL-encoded.
-        form = dict(pair.split("=", 1) for pair in body.split("&") if "=" in pair)
+        form = dict(parse_qsl(body, keep_blank_values=True))
         with lock:
             data = answer(form).encode("utf-8")
         self.send_response(200)

@@ -32,7 +32,7 @@ namespace fenvobex.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             ProcessStartInfo start = new ProcessStartInfo("python3",
-                "../../../../stubs/sms_gateway.py " + port + " 13800000000:secret:100 13800000001:secret:3")
+                "../../../../stubs/sms_gateway.py " + port + " 13800000000:secret:100 13800000001:secret:3 13800000002:pass+word=1:7")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -118,12 +118,12 @@ namespace fenvobex.Tests
         [Fact]
         public void AccountScreenShowsTheSavedAccountAndItsBalance()
         {
-            Config("13800000000", "secret", "");
+            Config("13800000002", "pass+word=1", "");
             using (SMSUsers users = Open<SMSUsers>())
             {
-                Assert.Equal("13800000000", Text(users, "SMS_User"));
-                Assert.Equal("secret", Text(users, "SMS_Pass"));
-                Assert.Equal("剩余数量：【100】", Text(users, "DelADDate"));
+                Assert.Equal("13800000002", Text(users, "SMS_User"));
+                Assert.Equal("pass+word=1", Text(users, "SMS_Pass"));
+                Assert.Equal("剩余数量：【7】", Text(users, "DelADDate"));
             }
         }
 
@@ -189,12 +189,12 @@ namespace fenvobex.Tests
             using (SMSSend send = Open<SMSSend>())
             {
                 Type(send, "mailList", "13900000001\r\n13900000002");
-                Type(send, "content", "明天上午九点开会");
+                Type(send, "content", "明天 9+1 点开会，A&B=C 组");
                 Assert.Equal("恭喜您，您的短信已批量发送完毕。", Click(send, "button1"));
             }
             Assert.Equal("98", Balance("13800000000"));
             for (int tries = 0; tries < 50 && sent.Count < 2; tries++) Thread.Sleep(100);
-            lock (sent) Assert.Equal(new[] { "13900000001\t明天上午九点开会", "13900000002\t明天上午九点开会" }, sent);
+            lock (sent) Assert.Equal(new[] { "13900000001\t明天 9+1 点开会，A&B=C 组", "13900000002\t明天 9+1 点开会，A&B=C 组" }, sent);
         }
 
         [Theory]
