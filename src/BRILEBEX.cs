@@ -10,12 +10,12 @@ namespace fenvobex
     /// </summary>
     public class BRILEBEX
     {
-        private string colorFilePath = Application.StartupPath.Trim() + "\\Config\\ralreTixSend.config";
+        private string configFilePath = Application.StartupPath.Trim() + "\\Config\\ralreTixSend.config";
 
         private XmlDocument LoadXml()
         {
             XmlDocument XmlDoc = new XmlDocument();
-            XmlDoc.Load(colorFilePath);
+            XmlDoc.Load(configFilePath);
             return XmlDoc;
         }
 
@@ -41,7 +41,7 @@ namespace fenvobex
         {
             XmlDocument XmlDoc = LoadXml();
             XmlDoc.SelectSingleNode("configuration/" + NodeName).InnerText = Value;
-            XmlDoc.Save(colorFilePath);
+            XmlDoc.Save(configFilePath);
         }
 
         /// <summary>

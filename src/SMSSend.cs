@@ -25,10 +25,10 @@ namespace fenvobex
                 YJTS.Text = "";
                 content.Text = this.BRILEBEX.GetXml("SMS/SMSContent");
                 string temp = "";
-                string colorFilePath = System.Windows.Forms.Application.StartupPath.Trim()
+                string configFilePath = System.Windows.Forms.Application.StartupPath.Trim()
                           + "\\Config\\SMSTemp.xml";
                 XmlDocument XmlDoc = new XmlDocument();
-                XmlDoc.Load(colorFilePath);
+                XmlDoc.Load(configFilePath);
                 XmlNode xn = XmlDoc.SelectSingleNode("BRILEBEX");
                 foreach (XmlNode XN in xn.ChildNodes)
                 {
@@ -158,9 +158,9 @@ namespace fenvobex
             try
             {
                 XmlDocument XmlDoc = new XmlDocument();
-                string colorFilePath = Application.StartupPath.Trim()
+                string configFilePath = Application.StartupPath.Trim()
                           + "\\Config\\ralreTixSend.config";
-                XmlDoc.Load(colorFilePath);
+                XmlDoc.Load(configFilePath);
                 XmlNode xn = XmlDoc.SelectSingleNode("configuration/" + NodeName);
                 return xn.InnerText;
             }
