@@ -181,11 +181,11 @@ namespace fenvobex
             try
             {
                 string EmailStr = mailList.Text.Trim();
-                string[] content_ = EmailStr.Split('\n');
-                emailcountText.Text = "共计：" + content_.Length.ToString() + " 行";//获取行数
+                string[] list = EmailStr.Split('\n');
+                emailcountText.Text = "共计：" + list.Length.ToString() + " 行";//获取行数
                 long temp_sms = content.Text.Trim().Length % 65 == 0 ? content.Text.Trim().Length / 65 : content.Text.Trim().Length / 65 + 1;//每条按65字拆分的条数
                 //发行行数*条数
-                YJTS.Text = "预计使用" + (content_.Length * temp_sms).ToString() + "条";
+                YJTS.Text = "预计使用" + (list.Length * temp_sms).ToString() + "条";
             }
             catch
             {
