@@ -360,4 +360,4 @@ namespace fenvobex
         private System.Windows.Forms.Label JS;
         private System.Windows.Forms.Label YJTS;
     }
-    }
+}

@@ -10,7 +10,8 @@ namespace fenvobex
         /// <summary>
         /// 调用接口类
         /// </summary>
-        private BRILEBEX BRILEBEX = new BRILEBEX();    public SMSUsers()
+        private BRILEBEX BRILEBEX = new BRILEBEX();
+        public SMSUsers()
         {
             InitializeComponent();
         }
